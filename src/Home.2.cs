@@ -29,7 +29,7 @@ namespace ZalneLin
                 {
                     // Recorded only after a successful response, so a later failed request can
                     // fall back to the last filter that produced a list.
-                    lastSuccessfulFilterIndex = ScenariosPagination.SelectedIndex;
+                    lastSuccessfulFilterIndex = cboAddonFilter.SelectedIndex;
 
                     // Initialize ListView
                     AddonsDownloaderList.Items.Clear();

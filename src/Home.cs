@@ -26,6 +26,9 @@ namespace ZalneLin
         private bool isAddonFilterInitialized = false;
         private bool eventHandlersAttached = false;
         public string userID = string.Empty;
+        public string userUUID = string.Empty;
+        public string serverUri = string.Empty;
+        public string CurrentInstallType = string.Empty;
         private string selectedFilterType = "MyLibrary";
         private HttpClient httpClient;
         private CancellationTokenSource cts;

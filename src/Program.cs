@@ -1,8 +1,19 @@
+using System;
 using System.Windows.Forms;
 using ZalneLin.Properties;
 
 namespace ZalneLin
 {
+    internal static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            ApplicationConfiguration.Initialize();
+            Application.Run(new Home());
+        }
+    }
+
     internal static class ApplicationConfiguration
     {
         /// <summary>
@@ -15,7 +26,9 @@ namespace ZalneLin
             // SetCompatibleTextRenderingDefault throws once a window exists.
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+#if NETCOREAPP
             Application.SetHighDpiMode(HighDpiMode.SystemAware);
+#endif
         }
     }
 }

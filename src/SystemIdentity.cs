@@ -141,7 +141,7 @@ namespace ZalneLin
                 {
                     // .Result blocks the caller until the reply arrives. A failure surfaces as an
                     // exception that is caught below.
-                    return client.GetStringAsync("https://api.ipify.org").Result;
+                    return client.GetStringAsync(System.Configuration.ConfigurationManager.AppSettings["PublicIpServiceUrl"] ?? "https://api.ipify.org").Result;
                 }
             }
             catch (Exception ex)
