@@ -278,6 +278,9 @@ namespace ZalneLin
                     UpdateProgress(receivedBytes, totalBytes);
                 }
 
+                // The package is closed before extraction opens it again.
+                fileStream.Close();
+
                 // Extraction touches controls, so it is marshalled to the UI thread. It only
                 // starts after the whole body has been read without an exception.
                 InvokeOnUIThread(() =>
