@@ -43,11 +43,11 @@ namespace ZalneLin
                         dynamic response = JsonConvert.DeserializeObject(httpResponse);
 
                         // A null response and an explicit success == false both end here. Only the
-                        // top-level "Message" key is read for the error text.
+                        // top-level "message" key is read for the error text.
                         if (response == null || response.success == false)
                         {
                             result.Success = false;
-                            result.ErrorMessage = response?.Message?.ToString() ?? "Unable to load details.";
+                            result.ErrorMessage = response?.message?.ToString() ?? "Unable to load details.";
                             return result;
                         }
 
