@@ -1,6 +1,6 @@
 // Stands in for Windows Management Instrumentation (System.Management), which these machines lack:
 // queries are answered from wmi.json, the rows of one sample Windows machine that ships beside
-// this assembly.
+// the program.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -46,7 +46,7 @@ namespace System.Management
 
         public ManagementObjectCollection Get()
         {
-            JObject machine = JObject.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(ManagementObjectSearcher).Assembly.Location), "wmi.json")));
+            JObject machine = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "wmi.json")));
             JObject classes = (JObject)machine["classes"];
 
             Match select = SelectQuery.Match(query);

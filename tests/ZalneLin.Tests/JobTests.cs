@@ -1,0 +1,200 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace ZalneLin.Tests
+{
+    [Collection("ui")]
+    public class JobTests
+    {
+        private static string[] Ids(Session s) => s.List.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+
+        [Fact]
+        public void Start_lists_only_the_purchased_products_and_prepares_storage()
+        {
+            Session.Run(s =>
+            {
+                Assert.Equal(new[] { "101", "102" }, Ids(s));
+                Assert.Equal("Not Installed", s.Status("101"));
+                Assert.Empty(s.Messages);
+                Assert.True(Directory.Exists(Path.Combine(s.WorkDir, "RWStorage", "DownloadCache")));
+            });
+        }
+
+        [Fact]
+        public void Filter_shows_mods_and_scenarios_with_their_own_columns_and_reload_keeps_them()
+        {
+            Session.Run(s =>
+            {
+                s.Filter(1);
+                Assert.Equal(new[] { "201", "202" }, Ids(s));
+                Assert.Equal("Description", s.List.Columns[3].Text);
+
+                s.Filter(2);
+                s.Click("btnReloadList");
+                Assert.Equal(new[] { "301", "302" }, Ids(s));
+                Assert.Equal("Freight (Winter)", s.List.Items[0].SubItems[1].Text);
+            });
+        }
+
+        [Fact]
+        public void Empty_list_shows_the_service_message_and_rolls_back_to_scenarios()
+        {
+            Session.Run(s =>
+            {
+                s.Filter(2);
+                using (Service.Edit(data => data["mods"] = new JArray()))
+                    s.Filter(1);
+
+                s.WaitForMessage("No mods were found");
+                Assert.Equal(2, s.Field<ComboBox>("cboAddonFilter").SelectedIndex);
+                Assert.Equal(new[] { "301", "302" }, Ids(s));
+            });
+        }
+
+        [Fact]
+        public void Install_extracts_with_the_password_tags_the_xml_and_records_the_files()
+        {
+            Session.Run(s =>
+            {
+                s.Install("101");
+
+                string xml = File.ReadAllText(Path.Combine(s.RailWorks, "Assets", "ZalneWorks", "Class66", "Properties.xml"));
+                Assert.Contains($"KEY_{Service.Uuid}_OUT", xml);
+                Assert.DoesNotContain("20030823_OUT", xml);
+                var recorded = JsonConvert.DeserializeObject<string[]>(File.ReadAllText(s.Record("MyLibrary", "101")));
+                Assert.Equal(3, recorded.Length);
+                Assert.All(recorded, f => Assert.True(File.Exists(Path.Combine(s.RailWorks, f))));
+                Assert.Equal("Installed", s.Status("101"));
+            });
+        }
+
+        [Fact]
+        public void ReInstall_No_extracts_the_cached_package_again_without_downloading()
+        {
+            Session.Run(s =>
+            {
+                s.Install("102");
+                string file = Path.Combine(s.RailWorks, "Content", "Routes", "ValleyLine", "ReadMe.txt");
+                File.Delete(file);
+                DateTime packageTime = File.GetLastWriteTimeUtc(s.Zip("MyLibrary", "102"));
+
+                s.Select("102");
+                Assert.Equal("Re-Install", s.Button("btnInstallReInstall").Text);
+                Assert.True(s.Button("btnUnInstall").Visible);
+                s.Answers.Enqueue(DialogResult.No);
+                int seen = s.Messages.Count;
+                s.Click("btnInstallReInstall");
+
+                s.WaitForMessage("successfully downloaded");
+                Assert.Contains("Re-Install", s.Messages[seen]);
+                Assert.True(File.Exists(file));
+                Assert.Equal(packageTime, File.GetLastWriteTimeUtc(s.Zip("MyLibrary", "102")));
+            });
+        }
+
+        [Fact]
+        public void Update_is_offered_when_the_service_is_newer_than_the_install()
+        {
+            Session.Run(s =>
+            {
+                s.Filter(1);
+                s.Install("201");
+                File.SetLastWriteTime(s.Record("MyMods", "201"), new DateTime(2026, 1, 1));
+                s.Click("btnReloadList");
+                Assert.Equal("Update!!", s.Status("201"));
+
+                s.Select("201");
+                Assert.Equal("Update", s.Button("btnInstallReInstall").Text);
+                s.WaitForMessage("An update is available");
+                int seen = s.Messages.Count;
+                s.Click("btnInstallReInstall");
+                Session.WaitFor(() => s.Messages.Skip(seen).Any(m => m.Contains("successfully downloaded")), "the update");
+                Assert.True(File.GetLastWriteTime(s.Record("MyMods", "201")) > new DateTime(2026, 1, 1));
+                Assert.Equal("Installed", s.Status("201"));
+            });
+        }
+
+        [Fact]
+        public void Cancel_during_download_removes_the_partial_package_and_returns_the_controls()
+        {
+            Session.Run(s =>
+            {
+                s.Select("102");
+                Assert.Equal("Install", s.Button("btnInstallReInstall").Text);
+                s.Click("btnInstallReInstall");
+                s.Click("btnCancel");
+
+                s.WaitForMessage("Download cancelled");
+                Assert.False(File.Exists(s.Zip("MyLibrary", "102")));
+                Assert.True(s.Button("btnExitApp").Enabled);
+                Assert.False(s.Button("btnCancel").Visible);
+            });
+        }
+
+        [Fact]
+        public void Uninstall_deletes_the_listed_files_the_record_and_the_package()
+        {
+            Session.Run(s =>
+            {
+                s.Filter(2);
+                s.Install("302");
+                s.Select("302");
+                s.Click("btnUnInstall");
+
+                s.WaitForMessage("uninstalled successfully");
+                Assert.Empty(Directory.GetFiles(s.RailWorks, "*", SearchOption.AllDirectories));
+                Assert.False(File.Exists(s.Record("MyScenarios", "302")));
+                Assert.False(File.Exists(s.Zip("MyScenarios", "302")));
+                Assert.Equal("Not Installed", s.Status("302"));
+            });
+        }
+
+        [Fact]
+        public void Folder_saved_in_Settings_is_where_the_next_install_goes()
+        {
+            Session.Run(s =>
+            {
+                s.Click("btnSetting");
+                Settings settings = Application.OpenForms.OfType<Settings>().Single();
+                Control folder = settings.Controls["txtRailworksDir"];
+                folder.Text = "";
+                ((Button)settings.Controls["btnSave"]).PerformClick();
+                s.WaitForMessage("Please choose the RailWorks directory");
+
+                string chosen = Path.Combine(s.WorkDir, "Chosen");
+                folder.Text = chosen;
+                ((Button)settings.Controls["btnSave"]).PerformClick();
+                Assert.True(settings.IsDisposed);
+
+                s.Install("101");
+                Assert.True(File.Exists(Path.Combine(chosen, "Assets", "ZalneWorks", "Class66", "Properties.xml")));
+                Assert.Equal(chosen, Settings.ManageRwDir("get"));
+            });
+        }
+
+        [Fact]
+        public void Wrong_token_ends_in_the_services_message_not_a_crash()
+        {
+            const string key = @"HKEY_CURRENT_USER\Software\ZalneLin";
+            object token = Registry.GetValue(key, "AuthToken", null);
+            try
+            {
+                Session.Run(s =>
+                {
+                    s.WaitForMessage("Your session is invalid or has expired");
+                    Assert.Empty(s.List.Items);
+                }, beforeStart: s => Registry.SetValue(key, "AuthToken", "expired-token"));
+            }
+            finally
+            {
+                Registry.SetValue(key, "AuthToken", token);
+            }
+        }
+    }
+}
