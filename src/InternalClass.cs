@@ -43,7 +43,8 @@ namespace ZalneLin
             {
                 try
                 {
-                    if (!Process.GetProcessById(otherId).HasExited)
+                    Process other = Process.GetProcessById(otherId);
+                    if (!other.HasExited && other.ProcessName == Process.GetCurrentProcess().ProcessName)
                     {
                         MessageBox.Show("The downloader is already running.", "JALSANO", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         Environment.Exit(0);
