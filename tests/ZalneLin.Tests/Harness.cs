@@ -26,6 +26,7 @@ namespace ZalneLin.Tests
         public static readonly string DataFile = Path.Combine(Dir, "test-data.json");
         public static readonly string Uuid;
         private readonly Process process;
+        private readonly string railworksDir = Settings.ManageRwDir("get");
 
         static Service()
         {
@@ -65,14 +66,18 @@ namespace ZalneLin.Tests
             public void Dispose() => action();
         }
 
-        public void Dispose() => process.Kill();
+        public void Dispose()
+        {
+            process.Kill();
+            Settings.ManageRwDir("set", railworksDir);
+        }
     }
 
     [CollectionDefinition("ui")]
     public class UiCollection : ICollectionFixture<Service> { }
 
     /// <summary>
-    /// One Home window on its own STA thread, in a fresh working directory and RailWorks folder,
+    /// One Home window on the UI thread, in a fresh working directory and RailWorks folder,
     /// with every message box answered and recorded.
     /// </summary>
     public sealed class Session
