@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
@@ -31,31 +30,29 @@ namespace ZalneLin
             key.SetValue("SecurityEnabled", enabled ? 1 : 0, RegistryValueKind.DWord);
         }
 
+        // Held open while the process runs; the OS drops its lock when the process ends or is killed.
+        private static FileStream instanceLock;
+
         /// <summary>
-        /// Keeps this process's id in a lock file in the temp folder. A named Mutex is not seen by
-        /// another process under Mono, so the recorded process is looked up by its id instead.
+        /// Locks the first byte of a file in the temp folder for the life of the process. A named
+        /// Mutex is not seen by another process under Mono, but a byte-range lock is, so a second
+        /// copy fails to take it and ends. Later windows of the same process keep the held lock.
         /// </summary>
         public static void SingleAppInstance()
         {
-            string lockFile = Path.Combine(Path.GetTempPath(), "ZalneLin.lock");
-            int currentId = Process.GetCurrentProcess().Id;
-            if (File.Exists(lockFile) && int.TryParse(File.ReadAllText(lockFile), out int otherId) && otherId != currentId)
+            if (instanceLock != null)
+                return;
+            var stream = new FileStream(Path.Combine(Path.GetTempPath(), "ZalneLin.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+            try
             {
-                try
-                {
-                    Process other = Process.GetProcessById(otherId);
-                    if (!other.HasExited && other.ProcessName == Process.GetCurrentProcess().ProcessName)
-                    {
-                        MessageBox.Show("The downloader is already running.", "JALSANO", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        Environment.Exit(0);
-                    }
-                }
-                catch (ArgumentException)
-                {
-                    // The recorded process is gone; this copy takes over the lock file.
-                }
+                stream.Lock(0, 1);
+                instanceLock = stream;
             }
-            File.WriteAllText(lockFile, currentId.ToString());
+            catch (IOException)
+            {
+                MessageBox.Show("The downloader is already running.", "JALSANO", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Environment.Exit(0);
+            }
         }
 
         public static void InitializeAppDirectories()
