@@ -117,6 +117,7 @@ namespace ZalneLin
             InternalClass.InitializeAppDirectories();
             // The session token is checked before any request that sends it.
             ValidateToken();
+            if (string.IsNullOrEmpty(token)) return;
             ValidateRailworksDir();
             InternalClass.CheckForUpdates();
             // GetUser must run before CheckFileServerOnline because it fills serverUri. Without it
