@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -12,6 +13,8 @@ namespace ZalneLin.Tests
     [Collection("ui")]
     public class JobTests
     {
+        private const string key = @"HKEY_CURRENT_USER\Software\ZalneLin";
+
         private static string[] Ids(Session s) => s.List.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
 
         [Fact]
@@ -179,9 +182,75 @@ namespace ZalneLin.Tests
         }
 
         [Fact]
+        public void Start_without_a_session_stops_after_the_session_message()
+        {
+            object token = Registry.GetValue(key, "AuthToken", null);
+            try
+            {
+                Session.Run(s =>
+                {
+                    s.WaitForMessage("Your session has expired");
+                    Assert.Single(s.Messages);
+                    Assert.True(s.Home.IsDisposed);
+                }, beforeStart: s => Registry.CurrentUser.OpenSubKey(InternalClass.RegistryKeyPath, true).DeleteValue("AuthToken"));
+            }
+            finally
+            {
+                Registry.SetValue(key, "AuthToken", token);
+            }
+        }
+
+        private static string Xdotool(string arguments)
+        {
+            using var xdotool = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true });
+            return xdotool.StandardOutput.ReadToEnd().Trim();
+        }
+
+        [Fact]
+        public void Second_copy_is_refused_with_a_message_and_ends_when_it_is_closed()
+        {
+            Session.Run(s =>
+            {
+                using var copy = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(Service.Dir, "ZalneLin.exe")}\"") { UseShellExecute = false, WorkingDirectory = s.RailWorks });
+                try
+                {
+                    string box = "";
+                    Session.WaitFor(() => (box = Xdotool("search --name ^JALSANO$")) != "", "the copy's message");
+                    Xdotool($"key --window {box.Split('\n')[0]} Return");
+
+                    Assert.True(copy.WaitForExit(30000));
+                    Assert.False(Directory.Exists(Path.Combine(s.RailWorks, "RWStorage")));
+                    Assert.True(s.Home.Visible);
+                }
+                finally
+                {
+                    if (!copy.HasExited) copy.Kill();
+                }
+            });
+        }
+
+        [Fact]
+        public void Start_tells_of_a_newer_program_version()
+        {
+            using (Service.Edit(data => data["app"]["latest_version"] = "9.1.0"))
+                Session.Run(s => Assert.Contains(s.Messages, m => m.StartsWith("Update Available: A new version (9.1.0)")));
+        }
+
+        [Fact]
+        public void Exit_turns_protection_off()
+        {
+            Session.Run(s =>
+            {
+                Assert.Equal(1, Registry.GetValue(key, "SecurityEnabled", null));
+                s.Click("btnExitApp");
+                Assert.Equal(0, Registry.GetValue(key, "SecurityEnabled", null));
+                Assert.True(s.Home.IsDisposed);
+            });
+        }
+
+        [Fact]
         public void Wrong_token_ends_in_the_services_message_not_a_crash()
         {
-            const string key = @"HKEY_CURRENT_USER\Software\ZalneLin";
             object token = Registry.GetValue(key, "AuthToken", null);
             try
             {
