@@ -13,7 +13,7 @@ namespace ZalneLin.Tests
     [Collection("ui")]
     public class JobTests
     {
-        private const string key = @"HKEY_CURRENT_USER\Software\ZalneLin";
+        private const string key = @"HKEY_CURRENT_USER\" + InternalClass.RegistryKeyPath;
 
         private static string[] Ids(Session s) => s.List.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
 
