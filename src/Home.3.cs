@@ -447,6 +447,7 @@ namespace ZalneLin
                 return;
             }
 
+            bool extractionFailed = false;
             try
             {
                 // Set the mouse cursor to wait
@@ -498,6 +499,10 @@ namespace ZalneLin
                             InternalClass.LogErrors($"Error extracting file {entry.FileName}: {ex.Message}");
                         }
                     }
+                    // Entries that failed, as with a wrong password, are only logged above; when
+                    // none came out, the install is reported as failed below.
+                    if (totalFiles > 0 && extractedFilesList.Count == 0)
+                        throw new ZipException("No file could be extracted.");
                     UpdateProgress("Extraction complete!", totalFiles, 100);
                 }
                 // The finally block saves the same list again, so the record is written even when
@@ -507,16 +512,17 @@ namespace ZalneLin
             }
             catch (Exception ex)
             {
+                extractionFailed = true;
                 InternalClass.LogErrors("Error in extraction process: " + ex.Message);
                 MessageBox.Show("Extraction failed.", "Extraction Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally
             {
                 // Tagging and saving run even after a failure, so the files that did come out are
-                // still tagged and can still be uninstalled.
+                // still tagged and can still be uninstalled; only a success is announced.
                 SaveUserIDToXml(extractPath, extractedFilesList);
                 SaveExtractedFileListAsync(extractedFilesList);
-                DownloadComplete();
+                DownloadComplete(extractionFailed);
             }
         }
 
@@ -626,9 +632,10 @@ namespace ZalneLin
             }
         }
 
-        private void DownloadComplete()
+        private void DownloadComplete(bool failed)
         {
-            MessageBox.Show("DLC successfully downloaded and installed. Enjoy your new content!", "JALSANO", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            if (!failed)
+                MessageBox.Show("DLC successfully downloaded and installed. Enjoy your new content!", "JALSANO", MessageBoxButtons.OK, MessageBoxIcon.Information);
 
             SetControlsEnabled(true);
             changeFilter();

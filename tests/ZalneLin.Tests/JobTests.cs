@@ -78,6 +78,35 @@ namespace ZalneLin.Tests
         }
 
         [Fact]
+        public void Failed_extraction_is_reported_as_failed_and_not_as_installed()
+        {
+            Session.Run(s =>
+            {
+                // A password that no longer opens the package: every entry fails.
+                s.Select("102");
+                using (Service.Edit(data => data["products"][1]["password"] = "changed"))
+                {
+                    s.Click("btnInstallReInstall");
+                    s.WaitForMessage("Extraction failed.");
+                    Session.WaitFor(() => s.Button("btnExitApp").Enabled, "the controls");
+                }
+                Assert.DoesNotContain(s.Messages, m => m.Contains("successfully downloaded"));
+                Assert.Equal("Not Installed", s.Status("102"));
+
+                // A cached package that is no zip: opening it throws.
+                s.Install("101");
+                File.WriteAllText(s.Zip("MyLibrary", "101"), "not a zip");
+                s.Select("101");
+                s.Answers.Enqueue(DialogResult.No);
+                int seen = s.Messages.Count;
+                s.Click("btnInstallReInstall");
+                Session.WaitFor(() => s.Messages.Count > seen + 1 && s.Button("btnExitApp").Enabled, "the re-install");
+                Assert.Contains("Extraction failed.", s.Messages[seen + 1]);
+                Assert.Equal(seen + 2, s.Messages.Count);
+            });
+        }
+
+        [Fact]
         public void ReInstall_No_extracts_the_cached_package_again_without_downloading()
         {
             Session.Run(s =>
