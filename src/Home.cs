@@ -475,10 +475,11 @@ namespace ZalneLin
                                         installStatus = "Installed";
 
                                         // The pattern must match exactly, as in day-month-year, a
-                                        // 12-hour time and AM/PM. The null provider means the
-                                        // current culture supplies the AM/PM designators.
+                                        // 12-hour time and AM/PM. The service writes AM and PM, so
+                                        // they are read with the invariant culture, whatever the
+                                        // user's own.
                                         if (!string.IsNullOrEmpty(updatedAtStr) &&
-                                            DateTime.TryParseExact(updatedAtStr, "dd-MM-yyyy hh:mm tt", null, System.Globalization.DateTimeStyles.None, out DateTime updatedAt))
+                                            DateTime.TryParseExact(updatedAtStr, "dd-MM-yyyy hh:mm tt", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime updatedAt))
                                         {
                                             // Both sides are compared as unspecified local times.
                                             // GetLastWriteTime returns local time, and the parsed
@@ -635,7 +636,7 @@ namespace ZalneLin
                                         // is set before the date check and replaced only by
                                         // "Update!!" or by an error text.
                                         if (!string.IsNullOrEmpty(updatedAtStr) &&
-                                            DateTime.TryParseExact(updatedAtStr, "dd-MM-yyyy hh:mm tt", null, System.Globalization.DateTimeStyles.None, out DateTime updatedAt))
+                                            DateTime.TryParseExact(updatedAtStr, "dd-MM-yyyy hh:mm tt", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime updatedAt))
                                         {
                                             if (fileModified < updatedAt)
                                             {

@@ -116,6 +116,7 @@ namespace ZalneLin.Tests
             var done = new ManualResetEventSlim();
             uiWork.Add(() =>
             {
+                var culture = Thread.CurrentThread.CurrentCulture;
                 var timer = new System.Windows.Forms.Timer { Interval = 50 };
                 timer.Tick += (s, e) => session.AnswerMessageBoxes();
                 try
@@ -136,6 +137,7 @@ namespace ZalneLin.Tests
                 {
                     timer.Dispose();
                     session.Home?.Dispose();
+                    Thread.CurrentThread.CurrentCulture = culture;
                     done.Set();
                 }
             });

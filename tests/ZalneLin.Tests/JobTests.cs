@@ -1,7 +1,9 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -60,6 +62,9 @@ namespace ZalneLin.Tests
             });
         }
 
+        // The service writes its dates with AM and PM; this culture names them otherwise.
+        private static void KoreanCulture(Session s) => Thread.CurrentThread.CurrentCulture = new CultureInfo("ko-KR");
+
         [Fact]
         public void Install_extracts_with_the_password_tags_the_xml_and_records_the_files()
         {
@@ -74,7 +79,7 @@ namespace ZalneLin.Tests
                 Assert.Equal(3, recorded.Length);
                 Assert.All(recorded, f => Assert.True(File.Exists(Path.Combine(s.RailWorks, f))));
                 Assert.Equal("Installed", s.Status("101"));
-            });
+            }, beforeStart: KoreanCulture);
         }
 
         [Fact]
@@ -149,7 +154,7 @@ namespace ZalneLin.Tests
                 Session.WaitFor(() => s.Messages.Skip(seen).Any(m => m.Contains("successfully downloaded")), "the update");
                 Assert.True(File.GetLastWriteTime(s.Record("MyMods", "201")) > new DateTime(2026, 1, 1));
                 Assert.Equal("Installed", s.Status("201"));
-            });
+            }, beforeStart: KoreanCulture);
         }
 
         [Fact]
