@@ -20,13 +20,13 @@ namespace ZalneLin
         // Generate unique System Identifier from various Hardware IDs
         public static string GenerateUniqueSystemIdentifier()
         {          
-            // Each group is keyed by fixed names that are read back below. A key exists only once
+            // Each group is keyed by fixed names that are read back below. A key stays null until
             // the matching query has returned a row.
             var ids = new Dictionary<string, Dictionary<string, string>>
             {
-                ["CPU"] = new Dictionary<string, string>(),
-                ["MOTHERBOARD"] = new Dictionary<string, string>(),
-                ["DRIVE"] = new Dictionary<string, string>(),
+                ["CPU"] = new Dictionary<string, string> { ["ProcessorId"] = null, ["SystemName"] = null },
+                ["MOTHERBOARD"] = new Dictionary<string, string> { ["Manufacturer"] = null, ["Product"] = null, ["SerialNumber"] = null },
+                ["DRIVE"] = new Dictionary<string, string> { ["Model"] = null, ["SerialNumber"] = null, ["Size"] = null },
                 ["RDP"] = new Dictionary<string, string>()
             };
 
