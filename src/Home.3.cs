@@ -644,7 +644,7 @@ namespace ZalneLin
         /// <summary>
         /// The checks run in order and the first match wins, so a derived type must be tested
         /// before its base type; ArgumentNullException, for example, comes before
-        /// ArgumentException.
+        /// ArgumentException, and the file and path exceptions before IOException.
         /// </summary>
         private void HandleExtractionEXOfZIPFile(Exception ex)
         {
@@ -657,10 +657,6 @@ namespace ZalneLin
             else if (ex is ZipException)
             {
                 errorMessage = "Error while extracting the package. The zip file may be corrupted.";
-            }
-            else if (ex is IOException)
-            {
-                errorMessage = "Error accessing files. Please check your file system permissions or disk space.";
             }
             else if (ex is UnauthorizedAccessException)
             {
@@ -677,6 +673,10 @@ namespace ZalneLin
             else if (ex is PathTooLongException)
             {
                 errorMessage = "The file path is too long. Please try moving the file to a different directory.";
+            }
+            else if (ex is IOException)
+            {
+                errorMessage = "Error accessing files. Please check your file system permissions or disk space.";
             }
             else if (ex is System.Security.SecurityException)
             {
@@ -761,7 +761,10 @@ namespace ZalneLin
                     // Convert the image bytes to an Image object
                     using (var ms = new System.IO.MemoryStream(imageBytes))
                     {
-                        imagePreview0.Image = Image.FromStream(ms);
+                        // The box gets a copy: an image read from a stream needs that stream
+                        // open for as long as it is drawn.
+                        using (var image = Image.FromStream(ms))
+                            imagePreview0.Image = new Bitmap(image);
                         imagePreview0.SizeMode = PictureBoxSizeMode.Zoom;
                     }
                 }
