@@ -215,23 +215,29 @@ namespace ZalneLin.Tests
             });
         }
 
-        [Fact]
-        public void Start_without_a_session_stops_after_the_session_message()
+        /// <summary>Runs a session after changing the stored session token, and puts the token back.</summary>
+        private static void RunWithToken(Action changeToken, Action<Session> test)
         {
             object token = Registry.GetValue(key, "AuthToken", null);
             try
             {
-                Session.Run(s =>
-                {
-                    s.WaitForMessage("Your session has expired");
-                    Assert.Single(s.Messages);
-                    Assert.True(s.Home.IsDisposed);
-                }, beforeStart: s => Registry.CurrentUser.OpenSubKey(InternalClass.RegistryKeyPath, true).DeleteValue("AuthToken"));
+                Session.Run(test, beforeStart: s => changeToken());
             }
             finally
             {
                 Registry.SetValue(key, "AuthToken", token);
             }
+        }
+
+        [Fact]
+        public void Start_without_a_session_stops_after_the_session_message()
+        {
+            RunWithToken(() => Registry.CurrentUser.OpenSubKey(InternalClass.RegistryKeyPath, true).DeleteValue("AuthToken"), s =>
+            {
+                s.WaitForMessage("Your session has expired");
+                Assert.Single(s.Messages);
+                Assert.True(s.Home.IsDisposed);
+            });
         }
 
         private static string Xdotool(string arguments)
@@ -285,19 +291,11 @@ namespace ZalneLin.Tests
         [Fact]
         public void Wrong_token_ends_in_the_services_message_not_a_crash()
         {
-            object token = Registry.GetValue(key, "AuthToken", null);
-            try
+            RunWithToken(() => Registry.SetValue(key, "AuthToken", "expired-token"), s =>
             {
-                Session.Run(s =>
-                {
-                    s.WaitForMessage("Your session is invalid or has expired");
-                    Assert.Empty(s.List.Items);
-                }, beforeStart: s => Registry.SetValue(key, "AuthToken", "expired-token"));
-            }
-            finally
-            {
-                Registry.SetValue(key, "AuthToken", token);
-            }
+                s.WaitForMessage("Your session is invalid or has expired");
+                Assert.Empty(s.List.Items);
+            });
         }
     }
 }
