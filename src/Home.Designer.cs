@@ -20,7 +20,7 @@ namespace ZalneLin
             this.btnSetting = new BunifuButton2();
             this.AddonsDownloaderList = new ListView();
             this.bunifuGroupBox1 = new BunifuGroupBox();
-            this.imagePreview0 = new BunifuPictureBox();
+            this.imagePreview = new BunifuPictureBox();
             this.loader = new BunifuLoader();
             this.bunifuLabel2 = new BunifuLabel();
             this.namelbl = new BunifuLabel();
@@ -127,7 +127,7 @@ namespace ZalneLin
             // bunifuGroupBox1
             // 
             this.bunifuGroupBox1.Controls.Add(this.loader);
-            this.bunifuGroupBox1.Controls.Add(this.imagePreview0);
+            this.bunifuGroupBox1.Controls.Add(this.imagePreview);
             this.bunifuGroupBox1.Controls.Add(this.bunifuLabel2);
             this.bunifuGroupBox1.Controls.Add(this.namelbl);
             this.bunifuGroupBox1.Controls.Add(this.bunifuLabel3);
@@ -157,12 +157,12 @@ namespace ZalneLin
             this.bunifuGroupBox1.Size = new Size(374, 536);
             this.bunifuGroupBox1.Text = "Details";
             // 
-            // imagePreview0
+            // imagePreview
             // 
-            this.imagePreview0.BackColor = Color.FromArgb(30, 30, 30);
-            this.imagePreview0.Location = new Point(14, 24);
-            this.imagePreview0.Name = "imagePreview0";
-            this.imagePreview0.Size = new Size(346, 190);
+            this.imagePreview.BackColor = Color.FromArgb(30, 30, 30);
+            this.imagePreview.Location = new Point(14, 24);
+            this.imagePreview.Name = "imagePreview";
+            this.imagePreview.Size = new Size(346, 190);
             // 
             // loader
             // 

@@ -72,7 +72,7 @@ namespace ZalneLin
                         // continuation runs. They change even if the UI later shows an error. An
                         // empty epasskey is passed to Base64Decode as "".
                         currentFileID = result.ID;
-                        currentFilePasswrd = InternalClass.Base64Decode(string.IsNullOrWhiteSpace(fileInfo.file_info?.epasskey?.ToString()) ? "" : fileInfo.file_info.epasskey.ToString());
+                        currentFilePassword = InternalClass.Base64Decode(string.IsNullOrWhiteSpace(fileInfo.file_info?.epasskey?.ToString()) ? "" : fileInfo.file_info.epasskey.ToString());
                         result.CreatedAtRaw = string.IsNullOrWhiteSpace(fileInfo.timestamps?.created_at?.ToString()) ? "Unknown" : fileInfo.timestamps.created_at.ToString();
                         result.UpdatedAtRaw = string.IsNullOrWhiteSpace(fileInfo.timestamps?.updated_at?.ToString()) ? "Unknown" : fileInfo.timestamps.updated_at.ToString();
                         result.LastDownloadedAtRaw = string.IsNullOrWhiteSpace(fileInfo.timestamps?.last_downloaded_at?.ToString()) ? "Not Yet!" : fileInfo.timestamps.last_downloaded_at.ToString();

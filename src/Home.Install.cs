@@ -139,9 +139,9 @@ namespace ZalneLin
         private string GetPackageLocation()
         {
             string base64Name = InternalClass.Base64Encode(selectedFilterType + "_" + currentFileID);
-            string fullFolder = Path.Combine(Environment.CurrentDirectory, "RWStorage", "Downloads", $"{base64Name}.zip");
+            string packagePath = Path.Combine(Environment.CurrentDirectory, "RWStorage", "Downloads", $"{base64Name}.zip");
 
-            return fullFolder;
+            return packagePath;
         }
 
         private void btnInstallReInstallUnInstall_Click(object sender, EventArgs e)
@@ -199,7 +199,7 @@ namespace ZalneLin
                 // The returned path is appended to serverUri, so the server must send it without a
                 // leading host. The empty check comes after this line because the concatenation
                 // itself cannot fail.
-                string finalUrl1 = serverUri + '/' + downloadPath;
+                string finalUrl = serverUri + '/' + downloadPath;
                 string destinationPath = GetPackageLocation();
 
                 if (string.IsNullOrEmpty(downloadPath) || string.IsNullOrEmpty(destinationPath))
@@ -231,7 +231,7 @@ namespace ZalneLin
 
                 isDownloading = true;
 
-                await DownloadFileAsync(new Uri(finalUrl1), destinationPath, cts.Token);
+                await DownloadFileAsync(new Uri(finalUrl), destinationPath, cts.Token);
             }
             catch (Exception ex)
             {
@@ -439,7 +439,7 @@ namespace ZalneLin
 
             // A missing package, password or game folder stops here before the archive is opened,
             // and the controls are handed back.
-            if (string.IsNullOrEmpty(zipFilePath) || !File.Exists(zipFilePath) || string.IsNullOrEmpty(currentFilePasswrd) || string.IsNullOrEmpty(extractPath))
+            if (string.IsNullOrEmpty(zipFilePath) || !File.Exists(zipFilePath) || string.IsNullOrEmpty(currentFilePassword) || string.IsNullOrEmpty(extractPath))
             {
                 MessageBox.Show("Unable to get the required files please download again to continue", "RWERROR", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 SetControlsEnabled(true);
@@ -456,9 +456,9 @@ namespace ZalneLin
                 // Open the zip file
                 using (var zip = ZipFile.Read(zipFilePath))
                 {
-                    if (!string.IsNullOrEmpty(currentFilePasswrd))
+                    if (!string.IsNullOrEmpty(currentFilePassword))
                     {
-                        zip.Password = currentFilePasswrd;
+                        zip.Password = currentFilePassword;
                     }
 
                     // Directory entries are left out; folders are created from each file's own
@@ -508,7 +508,7 @@ namespace ZalneLin
                 // The finally block saves the same list again, so the record is written even when
                 // reading the archive throws partway. The later write replaces the earlier file
                 // with the same content.
-                SaveExtractedFileListAsync(extractedFilesList);
+                SaveExtractedFileList(extractedFilesList);
             }
             catch (Exception ex)
             {
@@ -521,7 +521,7 @@ namespace ZalneLin
                 // Tagging and saving run even after a failure, so the files that did come out are
                 // still tagged and can still be uninstalled; only a success is announced.
                 SaveUserIDToXml(extractPath, extractedFilesList);
-                SaveExtractedFileListAsync(extractedFilesList);
+                SaveExtractedFileList(extractedFilesList);
                 DownloadComplete(extractionFailed);
             }
         }
@@ -602,7 +602,7 @@ namespace ZalneLin
                 }
             }
         }
-        private void SaveExtractedFileListAsync(List<string> extractedFilesList)
+        private void SaveExtractedFileList(List<string> extractedFilesList)
         {
             if (extractedFilesList == null || extractedFilesList.Count == 0)
                 return;
@@ -613,21 +613,21 @@ namespace ZalneLin
 
             // The record is keyed by the same Base64 of type and ID as the package, and uninstall
             // rebuilds this exact path to find it.
-            string saveFolder = Path.Combine(Environment.CurrentDirectory, "RWStorage", "DownloadCache", $"{base64Name}.save");
+            string savePath = Path.Combine(Environment.CurrentDirectory, "RWStorage", "DownloadCache", $"{base64Name}.save");
 
             try
             {
                 // The old record is deleted first, so the file holds only the list from the latest
                 // install.
-                if (File.Exists(saveFolder))
-                    File.Delete(saveFolder);
+                if (File.Exists(savePath))
+                    File.Delete(savePath);
 
                 string json = JsonConvert.SerializeObject(extractedFilesList, Formatting.Indented);
-                File.WriteAllText(saveFolder, json);
+                File.WriteAllText(savePath, json);
             }
             catch (Exception ex)
             {
-                InternalClass.LogErrors($"Error saving for {saveFolder}: {ex.Message}");
+                InternalClass.LogErrors($"Error saving for {savePath}: {ex.Message}");
                 return;
             }
         }
@@ -646,7 +646,7 @@ namespace ZalneLin
         /// before its base type; ArgumentNullException, for example, comes before
         /// ArgumentException, and the file and path exceptions before IOException.
         /// </summary>
-        private void HandleExtractionEXOfZIPFile(Exception ex)
+        private void HandleExtractionException(Exception ex)
         {
             string errorMessage;
 
@@ -731,8 +731,8 @@ namespace ZalneLin
             if (imageUrl == "default")
             {
                 //Set an default image
-                imagePreview0.Image = Properties.Resources.NO_IMAGE0;
-                imagePreview0.SizeMode = PictureBoxSizeMode.CenterImage;
+                imagePreview.Image = Properties.Resources.NO_IMAGE0;
+                imagePreview.SizeMode = PictureBoxSizeMode.CenterImage;
                 return;
             }
 
@@ -764,15 +764,15 @@ namespace ZalneLin
                         // The box gets a copy: an image read from a stream needs that stream
                         // open for as long as it is drawn.
                         using (var image = Image.FromStream(ms))
-                            imagePreview0.Image = new Bitmap(image);
-                        imagePreview0.SizeMode = PictureBoxSizeMode.Zoom;
+                            imagePreview.Image = new Bitmap(image);
+                        imagePreview.SizeMode = PictureBoxSizeMode.Zoom;
                     }
                 }
                 catch (Exception ex)
                 {
                     // Set an default image
-                    imagePreview0.Image = Properties.Resources.NO_IMAGE0;
-                    imagePreview0.SizeMode = PictureBoxSizeMode.CenterImage;
+                    imagePreview.Image = Properties.Resources.NO_IMAGE0;
+                    imagePreview.SizeMode = PictureBoxSizeMode.CenterImage;
 
                     InternalClass.LogErrors("Failed to load image: " + ex.Message);
                     return;
@@ -835,10 +835,10 @@ namespace ZalneLin
         {
             changeFilter();
             this.Cursor = Cursors.WaitCursor;
-            var ssetting = new Settings();
+            var settingsForm = new Settings();
             // The flag is set after the Settings form is created but before it is shown.
             Settings.isFirstTimeLogined = false;
-            ssetting.Show();
+            settingsForm.Show();
             this.Cursor = Cursors.Default;
         }
 

@@ -94,25 +94,25 @@ namespace ZalneLin
                             var item = new ListViewItem(id);
 
                             // Encode in Base64
-                            string encodedScenarioType = InternalClass.Base64Encode($"{selectedFilterType}_{id}");
+                            string base64Name = InternalClass.Base64Encode($"{selectedFilterType}_{id}");
 
                             // Build the file path for the scenario where the files are stored locally
-                            string downloadPath = System.IO.Path.Combine(Environment.CurrentDirectory, "RWStorage", "DownloadCache", $"{encodedScenarioType}.save");
+                            string savePath = System.IO.Path.Combine(Environment.CurrentDirectory, "RWStorage", "DownloadCache", $"{base64Name}.save");
 
                             // Default status is "Not Installed"
                             string installedStatus = "Not Installed";
                             // The Update column only becomes "Yes" when the server date parses and
                             // is later than the local file's write time; every other path leaves
                             // it "No".
-                            string Update = "No";
+                            string update = "No";
 
                             // Check if the file exists locally in the Scenario folders
-                            if (File.Exists(downloadPath))
+                            if (File.Exists(savePath))
                             {
                                 try
                                 {
                                     // Get the last modified date of the local file
-                                    DateTime fileLastUpdated = File.GetLastWriteTime(downloadPath);
+                                    DateTime fileLastUpdated = File.GetLastWriteTime(savePath);
 
                                     // Convert the file's last updated time to "dd-MM-yyyy hh:mm tt" format for consistency
                                     string fileLastUpdatedFormatted = fileLastUpdated.ToString("dd-MM-yyyy hh:mm tt");
@@ -134,7 +134,7 @@ namespace ZalneLin
                                         if (fileLastUpdated < downloadedUpdatedAt)
                                         {
                                             installedStatus = "Update!!";
-                                            Update = "Yes";
+                                            update = "Yes";
                                         }
                                     }
                                     else
@@ -155,7 +155,7 @@ namespace ZalneLin
                             item.SubItems.Add(scenario["scenario_description"]?.ToString() ?? "N/A");
                             item.SubItems.Add(scenario["author_name"]?.ToString() ?? "N/A");
                             item.SubItems.Add(scenario["version"]?.ToString() ?? "N/A");
-                            item.SubItems.Add(Update);
+                            item.SubItems.Add(update);
                             item.SubItems.Add(installedStatus);  // Add the installation and update status
 
                             // Add the item to the ListView

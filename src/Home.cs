@@ -34,7 +34,7 @@ namespace ZalneLin
         private CancellationTokenSource cts;
         private string currentFileID = string.Empty;
         private string currentFileType = string.Empty;
-        private string currentFilePasswrd = string.Empty;
+        private string currentFilePassword = string.Empty;
 
         private volatile bool isDownloading = false;
 
@@ -82,7 +82,7 @@ namespace ZalneLin
         private BunifuButton2 btnSetting;
         private System.Windows.Forms.Timer securityCheckTimer;
         private BunifuButton2 btnUnInstall;
-        private BunifuPictureBox imagePreview0;
+        private BunifuPictureBox imagePreview;
         private BunifuButton2 btnCancel;
 
         public Home()
@@ -100,7 +100,7 @@ namespace ZalneLin
             }
         }
 
-        private void CheckFilesIntergity()
+        private void CheckFilesIntegrity()
         {
             securityCheckTimer.Interval = 3000;
             // Detach before attaching so that repeated calls leave exactly one Tick handler and
@@ -128,7 +128,7 @@ namespace ZalneLin
             PopulateAddonFilter();
             GetProductList();
             CheckFileServerOnline();
-            CheckFilesIntergity();
+            CheckFilesIntegrity();
             InternalClass.ManageSecurity(true);
         }
 
@@ -270,9 +270,9 @@ namespace ZalneLin
         /// This maps a filter index to the key prefix stored in the selectedFilterType field. Any
         /// unknown index falls back to the library prefix.
         /// </summary>
-        private void saveSelectionType(int selectedType0)
+        private void saveSelectionType(int selectedType)
         {
-            switch (selectedType0)
+            switch (selectedType)
             {
                 case 0:
                     selectedFilterType = "MyLibrary";

@@ -190,15 +190,15 @@ namespace ZalneLin
             StringBuilder biosInfo = new StringBuilder();
             using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_BIOS"))
             {
-                foreach (ManagementObject logicalDisk in searcher.Get())
+                foreach (ManagementObject bios in searcher.Get())
                 {
                     // Missing properties format as empty text after their label.
-                    biosInfo.AppendLine(string.Format("Name: {0}", logicalDisk["Name"]));
-                    biosInfo.AppendLine(string.Format("Manufacturer: {0}", logicalDisk["Manufacturer"]));
-                    biosInfo.AppendLine(string.Format("ReleaseDate: {0}", logicalDisk["ReleaseDate"]));
-                    biosInfo.AppendLine(string.Format("Serial Number: {0}", logicalDisk["SerialNumber"]));
-                    biosInfo.AppendLine(string.Format("SMBIOSBIOSVersion: {0}", logicalDisk["SMBIOSBIOSVersion"]));
-                    biosInfo.AppendLine(string.Format("Version: {0}", logicalDisk["Version"]));
+                    biosInfo.AppendLine(string.Format("Name: {0}", bios["Name"]));
+                    biosInfo.AppendLine(string.Format("Manufacturer: {0}", bios["Manufacturer"]));
+                    biosInfo.AppendLine(string.Format("ReleaseDate: {0}", bios["ReleaseDate"]));
+                    biosInfo.AppendLine(string.Format("Serial Number: {0}", bios["SerialNumber"]));
+                    biosInfo.AppendLine(string.Format("SMBIOSBIOSVersion: {0}", bios["SMBIOSBIOSVersion"]));
+                    biosInfo.AppendLine(string.Format("Version: {0}", bios["Version"]));
                 }
             }
             return biosInfo.ToString();
