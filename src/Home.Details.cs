@@ -94,8 +94,7 @@ namespace ZalneLin
                         DateTime savedAtDateTime = parsed ? updatedAtDateTime : DateTime.MinValue;
 
                         // LastWriteTime check (local)
-                        DateTime localWriteTime = File.Exists(result.SavePath) ? File.GetLastWriteTime(result.SavePath) : DateTime.MinValue;
-                        result.LocalFileTime = localWriteTime;
+                        result.LocalFileTime = File.Exists(result.SavePath) ? File.GetLastWriteTime(result.SavePath) : DateTime.MinValue;
 
                         // The cached ".save" file's last-write time stands for the installed
                         // version. A server updated_at later than it means an update. An

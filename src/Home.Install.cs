@@ -139,9 +139,7 @@ namespace ZalneLin
         private string GetPackageLocation()
         {
             string base64Name = InternalClass.Base64Encode(selectedFilterType + "_" + currentFileID);
-            string packagePath = Path.Combine(Environment.CurrentDirectory, "RWStorage", "Downloads", $"{base64Name}.zip");
-
-            return packagePath;
+            return Path.Combine(Environment.CurrentDirectory, "RWStorage", "Downloads", $"{base64Name}.zip");
         }
 
         private void btnInstallReInstallUnInstall_Click(object sender, EventArgs e)

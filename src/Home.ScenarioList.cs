@@ -114,9 +114,6 @@ namespace ZalneLin
                                     // Get the last modified date of the local file
                                     DateTime fileLastUpdated = File.GetLastWriteTime(savePath);
 
-                                    // Convert the file's last updated time to "dd-MM-yyyy hh:mm tt" format for consistency
-                                    string fileLastUpdatedFormatted = fileLastUpdated.ToString("dd-MM-yyyy hh:mm tt");
-
                                     // Set before the date check so a found file counts as
                                     // installed unless a newer server date or a date problem
                                     // changes it.

@@ -469,7 +469,6 @@ namespace ZalneLin
                                     try
                                     {
                                         var fileModified = File.GetLastWriteTime(filePath);
-                                        string fileModifiedString = fileModified.ToString("dd-MM-yyyy hh:mm tt");
 
                                         string updatedAtStr = item["updated_at"]?.ToString();
                                         installStatus = "Installed";
@@ -628,7 +627,6 @@ namespace ZalneLin
                                     try
                                     {
                                         var fileModified = File.GetLastWriteTime(filePath);
-                                        string fileModifiedString = fileModified.ToString("dd-MM-yyyy hh:mm tt");
                                         installStatus = "Installed";
 
                                         string updatedAtStr = item["updated_at"]?.ToString();

@@ -72,7 +72,7 @@ namespace ZalneLin
 
                     foreach (ManagementBaseObject mo in logicalDiskDriveInfo.Get())
                     {
-                        string logicalDeviceId = (string)((ManagementObject)mo)["DeviceID"];
+                        string logicalDeviceId = (string)mo["DeviceID"];
 
                         if (logicalDeviceId?.StartsWith(drive) == true) // Run only for the drive holding the system folder
                         {
